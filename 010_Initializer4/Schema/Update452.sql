@@ -1,0 +1,2 @@
+UPDATE [dbo].[GlobalConfig] SET [gc_attr_value] = N'452' WHERE [gc_attr_name] = N'Version'
+GO
