@@ -23,11 +23,12 @@ public class InitializerTests
     public static readonly string BinDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../010_Initializer4/bin"));
 
     /// <summary>Starts the Initializer as its users do and returns what install.log holds afterwards.</summary>
-    public static string RunInitializer()
+    public static string RunInitializer(string dir = null)
     {
-        string log = Path.Combine(BinDir, "install.log");
+        dir = dir ?? BinDir;
+        string log = Path.Combine(dir, "install.log");
         File.Delete(log);
-        var info = new ProcessStartInfo("mono", "Initializer4.exe") { WorkingDirectory = BinDir, UseShellExecute = false };
+        var info = new ProcessStartInfo("mono", "Initializer4.exe") { WorkingDirectory = dir, UseShellExecute = false };
         info.EnvironmentVariables["MONO_IOMAP"] = "all";
         using (Process p = Process.Start(info))
             Assert.True(p.WaitForExit(120000), "the Initializer did not close by itself");
@@ -47,8 +48,35 @@ public class InitializerTests
     [Fact]
     public void FailingStepIsReportedAndLogged()
     {
-        string log = RunInitializer();
+        string dir = Path.Combine(Path.GetTempPath(), "Initializer4-" + Guid.NewGuid());
+        Directory.CreateDirectory(Path.Combine(dir, "Schema"));
+        foreach (string f in Directory.GetFiles(BinDir, "*", SearchOption.AllDirectories))
+            if (!f.EndsWith("install.log")) File.Copy(f, dir + f.Substring(BinDir.Length));
+        File.WriteAllText(Path.Combine(dir, "Schema", "Sp.sql"), "SELEC 1\nGO\n");
+        string log = RunInitializer(dir);
         Assert.StartsWith("#Software: TabsMailer4 Initializer", log);
-        Assert.Contains("Snix_Connect", log);
+        Assert.Contains("저장 프로시저 생성 실패", log);
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void NewDatabaseIsCreatedAndUpdated()
+    {
+        Db.Drop();
+        Assert.Equal("", RunInitializer());
+        foreach (string table in new[] { "GlobalConfig", "SmtpConfig", "LoginUser", "SystemEventLog", "Campaign", "CampaignTarget", "CampaignLink",
+            "CampaignAttach", "CampaignTestLog", "EventLog", "SendOption", "Contact" })
+            Assert.Equal(0, Db.Scalar("SELECT CAST(COUNT(*) AS int) FROM " + table + " WHERE 1 = 0"));
+        Assert.Equal("463", Db.Scalar("SELECT gc_attr_value FROM GlobalConfig WHERE gc_attr_name = 'Version'"));
+    }
+
+    [Fact]
+    public void ExistingDatabaseRunsOnlyNewerUpdates()
+    {
+        RunInitializer();
+        Db.Scalar("UPDATE GlobalConfig SET gc_attr_value = '470' WHERE gc_attr_name = 'Version'");
+        Assert.Equal("", RunInitializer());
+        Assert.Equal("470", Db.Scalar("SELECT gc_attr_value FROM GlobalConfig WHERE gc_attr_name = 'Version'"));
+        Db.Scalar("UPDATE GlobalConfig SET gc_attr_value = '463' WHERE gc_attr_name = 'Version'");
     }
 }
