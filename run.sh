@@ -11,7 +11,7 @@ install() {
 }
 
 build() {
-    for p in stubs/SqlServer 010_Initializer4 tests; do dotnet build "$p" -nologo -v q; done
+    for p in stubs/SqlServer stubs/MailerService 010_Initializer4 Web tests; do dotnet build "$p" -nologo -v q; done
 }
 
 display() {

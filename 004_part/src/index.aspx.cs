@@ -10,8 +10,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using TABS.Mailer.StgBase;
 using Tmsp = TABS.Mailer.StgBase.Tmsp;
-using SL = TABS.Mailer.SLIB;
-using TABS.Abd.Mailer.Admin;
+using TABS.Mailer;
 
 public partial class Campaign_Default: System.Web.UI.Page
 {

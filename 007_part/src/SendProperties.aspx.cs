@@ -11,7 +11,7 @@ using System.Web.UI.HtmlControls;
 using Telerik.Web.UI;
 using TABS;
 using TABS.Mailer.StgBase;
-using TABS.Data;
+using TABS.Mailer;
 
 public partial class Campaign_Send_SendProperties : System.Web.UI.Page
 {
@@ -28,9 +28,9 @@ public partial class Campaign_Send_SendProperties : System.Web.UI.Page
     /// <summary>
     /// Application의 인스턴스를 구해온다.
     /// </summary>
-    protected global_asax ApplicationInstance
+    protected ASP.global_asax ApplicationInstance
     {
-        get { return (global_asax) Context.ApplicationInstance; }
+        get { return (ASP.global_asax) Context.ApplicationInstance; }
     }
 
     protected void Page_Load(object sender, EventArgs e)
@@ -266,7 +266,7 @@ public partial class Campaign_Send_SendProperties : System.Web.UI.Page
     {
         // Stays null if the procedure returns no total, which is reported as 0.
         SqlInt32 total = default(SqlInt32);
-        Tmsp.SendLogGetTotalCount(conn, null, cno, ref total);
+        Tmsp.SendLogGetTotalCount(conn, null, cno, out total);
 
         if (!total.IsNull)
             return (int) total;

@@ -3,6 +3,7 @@ using System.Web;
 using System.Web.UI.WebControls;
 using System.Data;
 using System.Data.SqlClient;
+using TABS.Mailer;
 using TABS.Mailer.StgBase;
 using Telerik.Web.UI;
 
