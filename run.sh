@@ -1,13 +1,14 @@
 #!/bin/bash
-# 설치, 빌드, 실행, 테스트: bash run.sh test | initializer
+# 설치, 빌드, 실행, 테스트: bash run.sh test | initializer | web
 set -e
 cd "$(dirname "$0")"
 export MONO_IOMAP=all DEBIAN_FRONTEND=noninteractive
 
 install() {
-    command -v mono >/dev/null && command -v xdpyinfo >/dev/null && fc-list | grep -qi nanum && ls /usr/lib/postgresql/*/bin/initdb >/dev/null 2>&1 && return
+    command -v mono >/dev/null && command -v xdpyinfo >/dev/null && fc-list | grep -qi nanum && ls /usr/lib/postgresql/*/bin/initdb >/dev/null 2>&1 &&
+        command -v fastcgi-mono-server4 >/dev/null && command -v nginx >/dev/null && return
     apt-get update -q
-    apt-get install -y -q mono-complete xvfb x11-utils fonts-nanum postgresql
+    apt-get install -y -q mono-complete xvfb x11-utils fonts-nanum postgresql nginx mono-fastcgi-server4
 }
 
 build() {
@@ -28,25 +29,48 @@ database() {
     fi
     $bin/pg_isready -q -h 127.0.0.1 -p 55432 ||
         su postgres -c "$bin/pg_ctl -D $data -l $data/log -o '-p 55432 -k /tmp -c listen_addresses=127.0.0.1' -w start" >/dev/null
-    if ! (echo >/dev/tcp/127.0.0.1/14330) 2>/dev/null; then
-        dotnet stubs/SqlServer/bin/SqlServer.dll >/tmp/tabsmailer-sqlserver.log 2>&1 &
-        for i in $(seq 50); do (echo >/dev/tcp/127.0.0.1/14330) 2>/dev/null && break; sleep 0.2; done
-    fi
+    start 14330 /tmp/tabsmailer-sqlserver.log dotnet stubs/SqlServer/bin/SqlServer.dll
+}
+
+# starts a service unless its port already answers, and waits for the port
+start() {
+    local port=$1 log=$2; shift 2
+    (echo >/dev/tcp/127.0.0.1/$port) 2>/dev/null && return
+    setsid "$@" >$log 2>&1 < /dev/null &
+    for i in $(seq 150); do (echo >/dev/tcp/127.0.0.1/$port) 2>/dev/null && return; sleep 0.2; done
+    echo "$* did not start; see $log"; return 1
+}
+
+# the web administration on http://127.0.0.1:8080/ (nginx + fastcgi-mono-server4), with the
+# database brought up to date and the mail-service stand-in
+web() {
+    database
+    (cd 010_Initializer4/bin && mono Initializer4.exe)
+    start 14331 /tmp/tabsmailer-mailer.log dotnet stubs/MailerService/bin/MailerService.dll
+    mkdir -p Web/Media/Image Web/Temp
+    start 9000 /tmp/tabsmailer-fastcgi.log fastcgi-mono-server4 /applications=/:$PWD/Web/ /socket=tcp:127.0.0.1:9000
+    sed "s#@ROOT@#$PWD/Web#" Web/nginx.conf >/tmp/tabsmailer-nginx.conf
+    start 8080 /tmp/tabsmailer-nginx.log nginx -c /tmp/tabsmailer-nginx.conf
+    curl -s -o /dev/null -m 300 http://127.0.0.1:8080/Campaign/index.aspx || true
+    echo "web administration: http://127.0.0.1:8080/Campaign/index.aspx"
 }
 
 case "$1" in
 test)
-    install; build; display; database
+    install; build; display; web
     out=$(mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe tests/bin/Tests.dll | tee /dev/stderr) || true
     set -- $(echo "$out" | sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p')
     echo "$(( ${1:-0} - ${2:-0} - ${3:-0} - ${4:-0} )) passed, $(( ${2:-1} + ${3:-0} )) failed"
     [ "${1:-0}" -gt 0 ] && [ "$(( ${2:-1} + ${3:-0} ))" -eq 0 ]
+    ;;
+web)
+    install; build; display; web
     ;;
 initializer)
     install; build; display; database
     cd 010_Initializer4/bin && mono Initializer4.exe
     ;;
 *)
-    echo "usage: bash run.sh test | initializer"; exit 2
+    echo "usage: bash run.sh test | initializer | web"; exit 2
     ;;
 esac
