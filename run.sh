@@ -45,7 +45,7 @@ start() {
 # database brought up to date and the mail-service stand-in
 web() {
     database
-    (cd 010_Initializer4/bin && mono Initializer4.exe)
+    (cd 010_Initializer4/bin && mono Initializer4.exe) || echo "the Initializer ended with $?"
     start 14331 /tmp/tabsmailer-mailer.log dotnet stubs/MailerService/bin/MailerService.dll
     mkdir -p Web/Media/Image Web/Temp
     start 9000 /tmp/tabsmailer-fastcgi.log fastcgi-mono-server4 /applications=/:$PWD/Web/ /socket=tcp:127.0.0.1:9000
@@ -55,13 +55,25 @@ web() {
     echo "web administration: http://127.0.0.1:8080/Campaign/index.aspx"
 }
 
+# runs the tests (xunit console under Mono) and adds up what passed and failed
+passed=0 failed=0
+xunit() {
+    local out
+    out=$(mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe tests/bin/Tests.dll "$@" 2>&1) || true
+    echo "$out"
+    set -- $(echo "$out" | sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p')
+    passed=$((passed + ${1:-0} - ${2:-0} - ${3:-0} - ${4:-0}))
+    failed=$((failed + ${2:-1} + ${3:-0}))
+}
+
 case "$1" in
 test)
-    install; build; display; web
-    out=$(mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe tests/bin/Tests.dll | tee /dev/stderr) || true
-    set -- $(echo "$out" | sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p')
-    echo "$(( ${1:-0} - ${2:-0} - ${3:-0} - ${4:-0} )) passed, $(( ${2:-1} + ${3:-0} )) failed"
-    [ "${1:-0}" -gt 0 ] && [ "$(( ${2:-1} + ${3:-0} ))" -eq 0 ]
+    install; build; display; database
+    xunit -class InitializerTests -class DataLayerTests
+    web
+    xunit -noclass InitializerTests -noclass DataLayerTests
+    echo "$passed passed, $failed failed"
+    [ $((passed + failed)) -gt 0 ] && [ $failed -eq 0 ]
     ;;
 web)
     install; build; display; web

@@ -24,6 +24,8 @@ public partial class Campaign_Send_SendProperties
 
     protected global::System.Web.UI.WebControls.LinkButton MoveToTargetingLink;
 
+    protected global::Control_TitleControl DatabaseTitle;
+
     protected global::System.Web.UI.WebControls.Label DatabaseUsageLabel;
 
     protected global::System.Web.UI.WebControls.Label SendQueueUsageLabel;
@@ -43,6 +45,8 @@ public partial class Campaign_Send_SendProperties
     protected global::System.Web.UI.UpdatePanel SendUpdatePanel2;
 
     protected global::System.Web.UI.WebControls.Button RefreshButton;
+
+    protected global::Control_TitleControl EvtLogTitle;
 
     protected global::Telerik.Web.UI.RadGrid EventLogGrid;
 

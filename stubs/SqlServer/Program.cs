@@ -238,7 +238,7 @@ partial class Session
     void Reset()
     {
         tx?.Dispose(); tx = null;
-        if (!string.Equals(database, loginDatabase, StringComparison.OrdinalIgnoreCase))
+        if (!string.Equals(database, loginDatabase, StringComparison.OrdinalIgnoreCase) || pg.FullState != System.Data.ConnectionState.Open)
         {
             pg?.Dispose();
             pg = Open(loginDatabase);
