@@ -380,9 +380,7 @@ namespace Telerik.Web.UI
         }
     }
 
-    [ParseChildren(false)]
-    [PersistChildren(true)]
-    public class RadMultiPage : WebControl
+    public class RadMultiPage : Panel
     {
         public int SelectedIndex { get; set; }
 
@@ -399,17 +397,11 @@ namespace Telerik.Web.UI
         }
     }
 
-    [ParseChildren(false)]
-    [PersistChildren(true)]
-    public class RadPageView : WebControl { }
+    public class RadPageView : Panel { }
 
-    [ParseChildren(false)]
-    [PersistChildren(true)]
-    public class RadSplitter : WebControl { }
+    public class RadSplitter : Panel { }
 
-    [ParseChildren(false)]
-    [PersistChildren(true)]
-    public class RadPane : WebControl { }
+    public class RadPane : Panel { }
 
     public class RadSplitBar : WebControl { }
 

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="Campaign_Report_ExportErrEmail" %>
