@@ -38,6 +38,24 @@ class Site
         return Post(fields, changes);
     }
 
+    /// <summary>Posts the form back as multipart form data, with a file in the given file field.</summary>
+    public string PostFile(string target, string argument, string fileField, string fileName, byte[] file)
+    {
+        var fields = Fields();
+        fields["__EVENTTARGET"] = target;
+        fields["__EVENTARGUMENT"] = argument;
+        string boundary = "----" + Guid.NewGuid().ToString("N");
+        var body = new MemoryStream();
+        Action<string> write = text => { byte[] b = Encoding.UTF8.GetBytes(text); body.Write(b, 0, b.Length); };
+        foreach (var f in fields)
+            write(string.Format("--{0}\r\nContent-Disposition: form-data; name=\"{1}\"\r\n\r\n{2}\r\n", boundary, f.Key, f.Value));
+        write(string.Format("--{0}\r\nContent-Disposition: form-data; name=\"{1}\"; filename=\"{2}\"\r\nContent-Type: text/csv\r\n\r\n", boundary, fileField, fileName));
+        body.Write(file, 0, file.Length);
+        write(string.Format("\r\n--{0}--\r\n", boundary));
+        string action = HttpUtility.HtmlDecode(Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
+        return Send(new Uri(new Uri(Url), action).ToString(), "multipart/form-data; boundary=" + boundary, body.ToArray());
+    }
+
     string Post(Dictionary<string, string> fields, string[] changes)
     {
         for (int i = 0; i < changes.Length; i += 2)

@@ -417,7 +417,7 @@ namespace Initializer4
         protected void SetChangeDisplay(string message)
         {
             if (_displayer != null)
-                _displayer.Text = message;
+                _displayer.Invoke((MethodInvoker)delegate { _displayer.Text = message; });
         }
 
         /// <summary>
@@ -430,7 +430,7 @@ namespace Initializer4
             // The error is written to the log only when a display control is set.
             if (_displayer != null)
             {
-                _displayer.Text = message;
+                _displayer.Invoke((MethodInvoker)delegate { _displayer.Text = message; });
                 _logger.Write(error);
             }
         }
