@@ -6,9 +6,9 @@ export MONO_IOMAP=all DEBIAN_FRONTEND=noninteractive
 
 install() {
     command -v mono >/dev/null && command -v xdpyinfo >/dev/null && fc-list | grep -qi nanum && ls /usr/lib/postgresql/*/bin/initdb >/dev/null 2>&1 &&
-        command -v fastcgi-mono-server4 >/dev/null && command -v nginx >/dev/null && return
+        command -v fastcgi-mono-server4 >/dev/null && command -v nginx >/dev/null && command -v curl >/dev/null && return
     apt-get update -q
-    apt-get install -y -q mono-complete xvfb x11-utils fonts-nanum postgresql nginx mono-fastcgi-server4
+    apt-get install -y -q mono-complete xvfb x11-utils fonts-nanum postgresql nginx mono-fastcgi-server4 curl
 }
 
 build() {
