@@ -89,6 +89,11 @@ public class AddrBookMediaTests
         site.PostBack("RadAjaxManager", "Delete", "MainTreeView", path);
         Assert.False(Directory.Exists(Path.Combine(Image, name)));
         Assert.DoesNotContain(">" + name + "<", site.Html);
+
+        Directory.CreateDirectory(Path.Combine(Image, "Fresh" + name));
+        site.PostBack("RadAjaxManager", "Refresh", "MainTreeView", "0");
+        Assert.Contains(">Fresh" + name + "<", site.Html);
+        Directory.Delete(Path.Combine(Image, "Fresh" + name));
     }
 
     [Fact]
