@@ -201,6 +201,7 @@ namespace Telerik.Web.UI
             if (AllowPaging && !AllowCustomPaging)
                 rows = rows.Skip(CurrentPageIndex * PageSize).Take(PageSize).ToList();
             var keys = new ArrayList();
+            ViewState["Keys"] = keys;
             for (int i = 0; i < rows.Count; i++)
             {
                 var item = new GridItem(master, i, rows[i]);
@@ -216,10 +217,8 @@ namespace Telerik.Web.UI
                 foreach (string name in master.DataKeyNames ?? new string[0])
                     key[name] = DataBinder.Eval(rows[i], name);
                 keys.Add(key);
-                ViewState["Keys"] = keys;
                 if (ItemDataBound != null) ItemDataBound(this, new GridItemEventArgs { Item = item });
             }
-            ViewState["Keys"] = keys;
         }
 
         public void RaisePostBackEvent(string eventArgument)
