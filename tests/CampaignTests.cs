@@ -28,11 +28,13 @@ public class CampaignTests
         Db.Scalar("INSERT INTO SendQueue_" + no + " VALUES (1, 'a@example.com')");
         Db.Scalar("INSERT INTO SendLog_" + no + " VALUES ('a@example.com', 0, 'ok', GETDATE())");
         Db.Scalar("INSERT INTO EventLog (c_id, el_type, el_time, el_message) VALUES (@p0, 2, GETDATE(), '큐 지연')", id);
-        site.PostBack("SendQTimer", "");
-        Assert.Contains("SendQueueSizeLabel\">1<", site.Html);
-        site.PostBack("SendQTimer2", "");
-        Assert.Contains("LogQueueSizeLabel\">1<", site.Html);
-        Assert.Contains("<td>경고</td>", site.Row("큐 지연"));
+        string tick = site.Tick("MainScriptManager", "SendUpdatePanel", "SendQTimer");
+        Assert.Contains("SendQueueSizeLabel\">1<", tick);
+        Assert.DoesNotContain("LogQueueSizeLabel", tick);
+        tick = site.Tick("MainScriptManager", "SendUpdatePanel2", "SendQTimer2");
+        Assert.Contains("LogQueueSizeLabel\">1<", tick);
+        Assert.DoesNotContain("SendQueueSizeLabel", tick);
+        Assert.Contains("<td>경고</td>", Regex.Match(tick, "<tr>(?:(?!</tr>).)*큐 지연", RegexOptions.Singleline).Value);
 
         Db.Scalar("UPDATE SendOption SET so_status = 1 WHERE c_id = @p0", id);
         site.Click("RefreshButton");
@@ -55,13 +57,21 @@ public class CampaignTests
         Db.Scalar("INSERT INTO SendLog_" + no + " VALUES ('a@example.com', 0, 'ok', GETDATE())");
         site.Get("Campaign/Relay/SendProperties.aspx?campaign=" + id);
         Assert.Contains("SendQueueSizeLabel\">1<", site.Html);
+        Db.Scalar("INSERT INTO SendQueue_" + no + " VALUES (2, 'b@example.com')");
+        Db.Scalar("INSERT INTO SendLog_" + no + " VALUES ('b@example.com', 0, 'ok', GETDATE())");
+        string tick = site.Tick("MainScriptManager", "SendUpdatePanel", "SendQTimer");
+        Assert.Contains("SendQueueSizeLabel\">2<", tick);
+        Assert.DoesNotContain("LogQueueSizeLabel", tick);
+        tick = site.Tick("MainScriptManager", "SendUpdatePanel2", "SendQTimer2");
+        Assert.Contains("LogQueueSizeLabel\">2<", tick);
+        Assert.DoesNotContain("SendQueueSizeLabel", tick);
 
         site.Click("ChangeStatusButton");
         Assert.Equal(4, Status(id));
         Assert.Contains("STOP " + id, Mailer.Commands());
         site.Click("DeleteSendQueueButton");
         Assert.Equal(0, Db.Scalar("SELECT CAST(COUNT(*) AS int) FROM SendQueue_" + no));
-        Assert.Equal(1, Db.Scalar("SELECT CAST(COUNT(*) AS int) FROM SendLog_" + no));
+        Assert.Equal(2, Db.Scalar("SELECT CAST(COUNT(*) AS int) FROM SendLog_" + no));
         site.Click("DeleteLogButton");
         Assert.Equal(0, Db.Scalar("SELECT CAST(COUNT(*) AS int) FROM SendLog_" + no));
     }

@@ -38,6 +38,23 @@ class Site
         return Post(fields, changes);
     }
 
+    /// <summary>Posts a timer's tick as the browser's ScriptManager does, as an async postback of the
+    /// timer's panel, and returns the partial answer; the page and its fields stay as they were.</summary>
+    public string Tick(string scriptManager, string panel, string timer)
+    {
+        string page = Html;
+        var fields = Fields();
+        fields[scriptManager] = panel + "|" + timer;
+        fields["__EVENTTARGET"] = timer;
+        fields["__EVENTARGUMENT"] = "";
+        fields["__ASYNCPOST"] = "true";
+        delta = true;
+        try { return Post(fields, new string[0]); }
+        finally { delta = false; Html = page; }
+    }
+
+    bool delta;
+
     /// <summary>Posts the form back as multipart form data, with a file in the given file field.</summary>
     public string PostFile(string target, string argument, string fileField, string fileName, byte[] file)
     {
@@ -71,6 +88,7 @@ class Site
         var req = (HttpWebRequest)WebRequest.Create(url);
         req.CookieContainer = cookies;
         req.Timeout = 120000;
+        if (delta) req.Headers["X-MicrosoftAjax"] = "Delta=true";
         if (body != null)
         {
             req.Method = "POST";

@@ -26,12 +26,12 @@
         <tr><th>발송 큐 사용량</th><td><asp:Label ID="SendQueueUsageLabel" runat="server" /></td></tr>
         <tr><th>로그 사용량</th><td><asp:Label ID="LogUsageLabel" runat="server" /></td></tr>
         <tr><th>발송 큐 길이</th><td>
-            <asp:UpdatePanel ID="SendUpdatePanel" runat="server"><ContentTemplate>
+            <asp:UpdatePanel ID="SendUpdatePanel" runat="server" UpdateMode="Conditional"><ContentTemplate>
                 <asp:Timer ID="SendQTimer" runat="server" Interval="5000" Enabled="false" OnTick="SendQTimer_Tick" />
                 <asp:Label ID="SendQueueSizeLabel" runat="server" />
             </ContentTemplate></asp:UpdatePanel></td></tr>
         <tr><th>로그 길이</th><td>
-            <asp:UpdatePanel ID="SendUpdatePanel2" runat="server"><ContentTemplate>
+            <asp:UpdatePanel ID="SendUpdatePanel2" runat="server" UpdateMode="Conditional"><ContentTemplate>
                 <asp:Timer ID="SendQTimer2" runat="server" Interval="5000" Enabled="false" OnTick="SendQTimer2_Tick" />
                 <asp:Label ID="LogQueueSizeLabel" runat="server" />
             </ContentTemplate></asp:UpdatePanel></td></tr>
