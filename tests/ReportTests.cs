@@ -20,7 +20,7 @@ public class ReportTests
         {
             string to = "f" + i + tag + "@example.com";
             Db.Scalar("INSERT INTO SendLog_" + no + " VALUES (@p0, @p1, 'fail', @p2)", to, i + 1, day.AddDays(i).AddHours(23));
-            Db.Scalar("INSERT INTO Contact (ab_id, c_name, c_email, c_subscribe) VALUES (@p0, 'n', @p1, 1)", Guid.NewGuid(), to);
+            Db.Scalar("INSERT INTO Contact (ab_id, c_name, c_email, c_subscribe) VALUES (@p0, 'n', @p1, 1)", Guid.NewGuid(), to.ToUpperInvariant());
         }
 
         site.Get("Campaign/Report/ErrorEmail.aspx?campaign=" + id);
@@ -44,7 +44,7 @@ public class ReportTests
         Assert.Contains("f2" + tag, site.Html);
 
         site.PostBack("DelFailedMailLink", "");
-        Assert.Equal(2, Db.Scalar("SELECT c_subscribe FROM Contact WHERE c_email = @p0", "f0" + tag + "@example.com"));
+        Assert.Equal(2, Db.Scalar("SELECT c_subscribe FROM Contact WHERE c_email = @p0", ("f0" + tag + "@example.com").ToUpperInvariant()));
 
         int otherNo = Db.Campaign(other, 2, "다른 " + other, 2);
         Db.Scalar("UPDATE CampaignTarget SET ct_connstr = 'Data Source=x;Initial Catalog=Other' WHERE c_id = @p0", other);
@@ -65,20 +65,20 @@ public class ReportTests
         Assert.Matches("OutboundCheckBox\"[^>]*checked", site.Html);
         Assert.Matches("SaveSendLogCheckBox\"[^>]*checked", site.Html);
 
-        site.Click("ApplyButton", "CampaignConfigPage$NameTextBox", "새 이름 " + id, "HeloDomainPage$DNSNameTextBox", "new.example",
+        site.Click("ApplyButton", "CampaignConfigPage$NameTextBox", "새 이름 " + id, "HeloDomainPage$DNSNameTextBox", new string('h', 300),
             "HeloDomainPage$GlobalHostNameTextBox", "mail.example", "RetryPage$MaxSendTextBox", "5", "OutboundPage$PortTextBox", "587",
             "OutboundPage$OutboundCheckBox", null, "EtcPage$UseMultiSendCheckBox", "on");
         Assert.Equal("새 이름 " + id, Db.Scalar("SELECT c_name FROM Campaign WHERE c_id = @p0", id));
-        Assert.Equal("new.example", Db.Scalar("SELECT so_helo_domain FROM SendOption WHERE c_id = @p0", id));
+        Assert.Equal(new string('h', 256), Db.Scalar("SELECT so_helo_domain FROM SendOption WHERE c_id = @p0", id));
         Assert.Equal(5, Db.Scalar("SELECT so_max_send FROM SendOption WHERE c_id = @p0", id));
         Assert.Equal(587, Db.Scalar("SELECT so_out_port FROM SendOption WHERE c_id = @p0", id));
         Assert.Equal(16 | 32, Db.Scalar("SELECT so_flag FROM SendOption WHERE c_id = @p0", id));
         Assert.Equal("mail.example", Db.Scalar("SELECT sc_attr_value FROM SmtpConfig WHERE sc_attr_name = 'GlobalHostName'"));
         Assert.Single(Regex.Matches(Mailer.Commands(), "STOP " + id));
 
-        site.Click("ApplyButton", "CampaignConfigPage$NameTextBox", "실패", "HeloDomainPage$DNSNameTextBox", new string('h', 300));
+        site.Click("ApplyButton", "CampaignConfigPage$NameTextBox", "실패", "HeloDomainPage$DNSNameTextBox", "fail.example", "OutboundPage$PortTextBox", "x");
         Assert.Equal("새 이름 " + id, Db.Scalar("SELECT c_name FROM Campaign WHERE c_id = @p0", id));
-        Assert.Equal("new.example", Db.Scalar("SELECT so_helo_domain FROM SendOption WHERE c_id = @p0", id));
+        Assert.Equal(new string('h', 256), Db.Scalar("SELECT so_helo_domain FROM SendOption WHERE c_id = @p0", id));
         Assert.Single(Regex.Matches(Mailer.Commands(), "STOP " + id));
     }
 }
