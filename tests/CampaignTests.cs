@@ -9,6 +9,19 @@ public class CampaignTests
 
     static object Status(Guid id) { return Db.Scalar("SELECT so_status FROM SendOption WHERE c_id = @p0", id); }
 
+    /// <summary>Posts both timers' ticks as the browser does: each answer redraws its own panel with the
+    /// new count and not the other panel. Returns the log-length tick's answer.</summary>
+    static string Ticks(Site site, int queue, int log)
+    {
+        string tick = site.Tick("MainScriptManager", "SendUpdatePanel", "SendQTimer");
+        Assert.Contains("SendQueueSizeLabel\">" + queue + "<", tick);
+        Assert.DoesNotContain("LogQueueSizeLabel", tick);
+        tick = site.Tick("MainScriptManager", "SendUpdatePanel2", "SendQTimer2");
+        Assert.Contains("LogQueueSizeLabel\">" + log + "<", tick);
+        Assert.DoesNotContain("SendQueueSizeLabel", tick);
+        return tick;
+    }
+
     [Fact]
     public void SendPropertiesTogglesStatusAndRefreshesCounts()
     {
@@ -28,13 +41,7 @@ public class CampaignTests
         Db.Scalar("INSERT INTO SendQueue_" + no + " VALUES (1, 'a@example.com')");
         Db.Scalar("INSERT INTO SendLog_" + no + " VALUES ('a@example.com', 0, 'ok', GETDATE())");
         Db.Scalar("INSERT INTO EventLog (c_id, el_type, el_time, el_message) VALUES (@p0, 2, GETDATE(), '큐 지연')", id);
-        string tick = site.Tick("MainScriptManager", "SendUpdatePanel", "SendQTimer");
-        Assert.Contains("SendQueueSizeLabel\">1<", tick);
-        Assert.DoesNotContain("LogQueueSizeLabel", tick);
-        tick = site.Tick("MainScriptManager", "SendUpdatePanel2", "SendQTimer2");
-        Assert.Contains("LogQueueSizeLabel\">1<", tick);
-        Assert.DoesNotContain("SendQueueSizeLabel", tick);
-        Assert.Contains("<td>경고</td>", Regex.Match(tick, "<tr>(?:(?!</tr>).)*큐 지연", RegexOptions.Singleline).Value);
+        Assert.Contains("<td>경고</td>", site.Row("큐 지연", Ticks(site, 1, 1)));
 
         Db.Scalar("UPDATE SendOption SET so_status = 1 WHERE c_id = @p0", id);
         site.Click("RefreshButton");
@@ -59,12 +66,7 @@ public class CampaignTests
         Assert.Contains("SendQueueSizeLabel\">1<", site.Html);
         Db.Scalar("INSERT INTO SendQueue_" + no + " VALUES (2, 'b@example.com')");
         Db.Scalar("INSERT INTO SendLog_" + no + " VALUES ('b@example.com', 0, 'ok', GETDATE())");
-        string tick = site.Tick("MainScriptManager", "SendUpdatePanel", "SendQTimer");
-        Assert.Contains("SendQueueSizeLabel\">2<", tick);
-        Assert.DoesNotContain("LogQueueSizeLabel", tick);
-        tick = site.Tick("MainScriptManager", "SendUpdatePanel2", "SendQTimer2");
-        Assert.Contains("LogQueueSizeLabel\">2<", tick);
-        Assert.DoesNotContain("SendQueueSizeLabel", tick);
+        Ticks(site, 2, 2);
 
         site.Click("ChangeStatusButton");
         Assert.Equal(4, Status(id));

@@ -129,10 +129,10 @@ class Site
         return m.Success ? m.Groups[1].Value : null;
     }
 
-    /// <summary>The table row that holds the text.</summary>
-    public string Row(string text)
+    /// <summary>The table row that holds the text, in the page or in the given answer.</summary>
+    public string Row(string text, string html = null)
     {
-        return Regex.Match(Html, "<tr>(?:(?!</tr>).)*" + Regex.Escape(text) + "(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
+        return Regex.Match(html ?? Html, "<tr>(?:(?!</tr>).)*" + Regex.Escape(text) + "(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
     }
 }
 
