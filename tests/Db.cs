@@ -44,8 +44,13 @@ static class Db
     /// <summary>Drops the database on PostgreSQL itself, whoever is connected to it.</summary>
     public static void Drop()
     {
-        var info = new ProcessStartInfo("psql", "-h 127.0.0.1 -p 55432 -U postgres -d postgres -q -c \"DROP DATABASE IF EXISTS tabsmailer4 WITH (FORCE)\"") { UseShellExecute = false };
-        using (Process p = Process.Start(info)) p.WaitForExit();
+        Psql("DROP DATABASE IF EXISTS tabsmailer4 WITH (FORCE)");
         SqlConnection.ClearAllPools();
+    }
+
+    public static void Psql(string sql)
+    {
+        var info = new ProcessStartInfo("psql", "-h 127.0.0.1 -p 55432 -U postgres -d postgres -q -c \"" + sql + "\"") { UseShellExecute = false };
+        using (Process p = Process.Start(info)) p.WaitForExit();
     }
 }

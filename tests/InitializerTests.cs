@@ -68,6 +68,12 @@ public class InitializerTests
             "CampaignAttach", "CampaignTestLog", "EventLog", "SendOption", "Contact" })
             Assert.Equal(0, Db.Scalar("SELECT CAST(COUNT(*) AS int) FROM " + table + " WHERE 1 = 0"));
         Assert.Equal("463", Db.Scalar("SELECT gc_attr_value FROM GlobalConfig WHERE gc_attr_name = 'Version'"));
+
+        // an empty database that an earlier run left is completed
+        Db.Drop();
+        Db.Psql("CREATE DATABASE tabsmailer4");
+        Assert.Equal("", RunInitializer());
+        Assert.Equal("463", Db.Scalar("SELECT gc_attr_value FROM GlobalConfig WHERE gc_attr_name = 'Version'"));
     }
 
     [Fact]
@@ -78,5 +84,12 @@ public class InitializerTests
         Assert.Equal("", RunInitializer());
         Assert.Equal("470", Db.Scalar("SELECT gc_attr_value FROM GlobalConfig WHERE gc_attr_name = 'Version'"));
         Db.Scalar("UPDATE GlobalConfig SET gc_attr_value = '463' WHERE gc_attr_name = 'Version'");
+
+        // a version that can't be read is logged as it is, and nothing is created
+        Db.Scalar("ALTER TABLE GlobalConfig RENAME COLUMN gc_attr_value TO gc_value");
+        string log = RunInitializer();
+        Db.Scalar("ALTER TABLE GlobalConfig RENAME COLUMN gc_value TO gc_attr_value");
+        Assert.Contains("gc_attr_value", log);
+        Assert.DoesNotContain("생성 실패", log);
     }
 }

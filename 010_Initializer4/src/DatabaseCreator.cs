@@ -115,7 +115,6 @@ namespace Initializer4
                 string version = GetSchemaVersion(con);
 
                 // An empty version means the database, table or row was not found.
-                // GetSchemaVersion also turns any query error into this case.
                 bool flag = false;
 
                 // 2. 버전 정보가 전혀 없을 경우, 데이터베이스를 새로 생성한다.
@@ -146,7 +145,7 @@ namespace Initializer4
                 // 3. 업데이트를 수행한다.
                 flag = UpdateDatabase(con, n, ref errMsg);
                 if (!flag)
-                    throw new Exception(string.Format("데이터베이스 업데이트 실패 ({0}): ", errMsg, version));
+                    throw new Exception(string.Format("데이터베이스 업데이트 실패 ({0}): {1}", version, errMsg));
 
                 // 4. 저장 프로시저 생성
                 flag = CreateStoredProcedure(con, ref errMsg);
@@ -193,9 +192,17 @@ namespace Initializer4
                 createQuery = "CREATE DATABASE [{0}] ON PRIMARY ( NAME = '{2}_Data', FILENAME = '{1}\\Database\\{2}_Data.mdf' ) LOG ON ( NAME = '{2}_Log', FILENAME = '{1}\\Database\\{2}_Log.ldf' )";
                 string CMD = string.Format(createQuery, dbName, pathLiteral, dbLiteral);
 
-                // 1. 데이터베이스 생성
+                // 1. 데이터베이스 생성 (이전 실행에서 만들어진 데이터베이스(1801)는 그대로 쓴다)
                 SqlCommand command = new SqlCommand(CMD, conn);
-                command.ExecuteNonQuery();
+                try
+                {
+                    command.ExecuteNonQuery();
+                }
+                catch (SqlException ex)
+                {
+                    if (ex.Number != 1801)
+                        throw;
+                }
 
                 // 2. 설정 변경
                 string AlterDefault = "ALTER DATABASE [{0}] SET RECOVERY SIMPLE, AUTO_SHRINK ON, AUTO_CLOSE ON ";
@@ -405,8 +412,12 @@ namespace Initializer4
                 reader.Close();
 
             }
-            catch
-            { }
+            catch (SqlException e)
+            {
+                // 데이터베이스(911)나 버전 테이블(208)이 없을 때만 빈 버전을 돌려준다.
+                if (e.Number != 911 && e.Number != 208)
+                    throw;
+            }
             return version;
         }
 

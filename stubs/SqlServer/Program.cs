@@ -142,13 +142,17 @@ partial class Session
         }
     }
 
+    /// <summary>SQL Server's numbers for the PostgreSQL errors that the Initializer tells apart: no such table, database exists.</summary>
+    static readonly Dictionary<string, int> Numbers = new Dictionary<string, int> { ["42P01"] = 208, ["42P04"] = 1801 };
+
     /// <summary>Runs a request; a failure becomes an ERROR token and an error DONE.</summary>
     void Guard(Tokens t, int doneToken, Action action)
     {
         try { action(); }
         catch (Exception e) when (!(e is IOException))
         {
-            t.Error(e is SqlError s ? s.Number : 50000, e is Npgsql.PostgresException p ? p.MessageText : e.Message);
+            var pe = e as Npgsql.PostgresException;
+            t.Error(e is SqlError s ? s.Number : pe != null && Numbers.TryGetValue(pe.SqlState, out int n) ? n : 50000, pe != null ? pe.MessageText : e.Message);
             t.Done(doneToken, 0x02, -1);
         }
     }
