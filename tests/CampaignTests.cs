@@ -124,6 +124,17 @@ public class CampaignTests
         site.Get("Campaign/Send/CampaignSend.aspx?campaign=" + id);
         site.Click("PrevButton");
         Assert.Contains("MailMessageLink.aspx?campaign=" + id, site.Url);
+
+        // a schedule year that the database refuses: each button shows the error, saves nothing and stays
+        Db.Scalar("UPDATE SendOption SET so_status = 0 WHERE c_id = @p0", id);
+        foreach (string button in new[] { "SaveButton", "SendButton", "PrevButton" })
+        {
+            site.Get("Campaign/Send/CampaignSend.aspx?campaign=" + id);
+            Assert.Throws<Exception>(() => site.Click(button, "TestToAddrTextBox", "typo@example.com", "SendType", "SendType2Radio", "ScheduleDateTimePicker", "0207-05-06T07:08"));
+            Assert.Contains("CampaignSend.aspx?campaign=" + id, site.Url);
+            Assert.Equal("new@example.com", Db.Scalar("SELECT ct_test_toaddr FROM CampaignTarget WHERE c_id = @p0", id));
+            Assert.Equal(0, Status(id));
+        }
     }
 
     [Fact]

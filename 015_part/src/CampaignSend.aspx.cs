@@ -112,7 +112,8 @@ public partial class Campaign_Send_CampaignSend : System.Web.UI.Page
         }
         catch
         {
-            tran.Rollback();
+            if (tran != null) tran.Rollback();
+            throw;
         }
         finally
         {
@@ -153,7 +154,8 @@ public partial class Campaign_Send_CampaignSend : System.Web.UI.Page
         }
         catch
         {
-            tran.Rollback();
+            if (tran != null) tran.Rollback();
+            throw;
         }
         finally
         {
@@ -205,13 +207,14 @@ public partial class Campaign_Send_CampaignSend : System.Web.UI.Page
         }
         catch
         {
-            tran.Rollback();
+            if (tran != null) tran.Rollback();
+            throw;
         }
         finally
         {
             conn.Close();
-            Response.Redirect(@"SendProperties.aspx?campaign=" + _campaign);
         }
+        Response.Redirect(@"SendProperties.aspx?campaign=" + _campaign);
     }
 
     #endregion
