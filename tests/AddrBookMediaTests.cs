@@ -41,6 +41,9 @@ public class AddrBookMediaTests
         Db.Scalar("INSERT INTO Contact (ab_id, c_name, c_email, c_subscribe) VALUES (@p0, 'Park', 'park@other.example', 1)", book);
         site.PostBack("RadAjaxManager", "RebindContact");
         Assert.Contains("Page$1", site.Html);
+
+        site.Click("ApplyButton", "PageSizeTextBox", "열");
+        Assert.Equal(10, Regex.Matches(site.Html, "javascript:EditContact\\(").Count);
     }
 
     [Fact]

@@ -56,8 +56,9 @@ public class AddrBook_Contact : System.Web.UI.Page, IRequiresSessionState
             filter = String.Format("c_name LIKE '%{0}%' AND", FilterNameTextBox.Text.Replace("'", "''"));
         if (FilterEmailTextBox.Text != "")
             filter += String.Format(" c_email LIKE '%{0}%' AND", FilterEmailTextBox.Text.Replace("'", "''"));
-        if (PageSizeTextBox.Text != "")
-            ContactGrid.PageSize = int.Parse(PageSizeTextBox.Text);
+        int pageSize;
+        if (int.TryParse(PageSizeTextBox.Text, out pageSize))
+            ContactGrid.PageSize = pageSize;
 
         DataSet ds = TABS.Mailer.StgBase.Tmsp.ContactSelectPage(conn, _addrBook, ContactGrid.CurrentPageIndex, ContactGrid.PageSize, filter);
         ContactGrid.MasterTableView.VirtualItemCount = (int)ds.Tables[0].Rows[0][0];
