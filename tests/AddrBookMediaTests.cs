@@ -84,10 +84,14 @@ public class AddrBookMediaTests
         Assert.Contains("alert('폴더명은 영문 혹은 영문 + 숫자 조합만 가능합니다.')", site.Html);
         Assert.True(Directory.Exists(Path.Combine(Image, "NewFolder")));
 
+        site.PostBack("RadAjaxManager", "New", "MainTreeView", path);
         site.PostBack("MainTreeView", path + "|" + name);
         Assert.True(Directory.Exists(Path.Combine(Image, name)));
         Assert.False(Directory.Exists(Path.Combine(Image, "NewFolder")));
         Assert.Contains(">" + name + "<", site.Html);
+        site.PostBack("RadAjaxManager", "New", "MainTreeView", path + "_0");
+        Assert.True(Directory.Exists(Path.Combine(Image, name, "NewFolder", "NewFolder")));
+        Assert.False(Directory.Exists(Path.Combine(Image, "NewFolder")));
 
         site.PostBack("RadAjaxManager", "Delete", "MainTreeView", path);
         Assert.False(Directory.Exists(Path.Combine(Image, name)));

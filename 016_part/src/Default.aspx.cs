@@ -76,6 +76,8 @@ public class Media_ImageManager_Default : System.Web.UI.Page
             Directory.Move(oldPath, newPath); //폴더명 수정
             e.Node.Text = text;
             e.Node.Value = subFolders;
+            e.Node.Nodes.Clear(); //하위 폴더도 새 경로로 다시 읽는다
+            GetDirectories(e.Node, new DirectoryInfo(newPath));
         }
     }
     
@@ -111,6 +113,7 @@ public class Media_ImageManager_Default : System.Web.UI.Page
     {
         foreach (DirectoryInfo childDirectory in parentDirectory.GetDirectories())
         {
+            if (parent.ParentNode == null && childDirectory.Name == "CVS") continue; //최상위 노드를 다시 읽을 때도 CVS폴더 출력 방지
             RadTreeNode subNode = new RadTreeNode(childDirectory.Name, GetSubFolders(childDirectory.FullName));
             subNode.Category = "Image";
             subNode.ImageUrl = "~/Images/Media/foldr_16.gif";
