@@ -162,8 +162,6 @@ public partial class AddrBook_ImportContacts : System.Web.UI.Page
                 }
             }
 
-            File.Delete(filePath);
-
             if (!this.ClientScript.IsClientScriptBlockRegistered(this.GetType(), "clientScript"))
             {
                 ClientScript.RegisterClientScriptBlock(this.GetType(), "clientScript", @"UpdateAndExit()", true);
@@ -176,6 +174,10 @@ public partial class AddrBook_ImportContacts : System.Web.UI.Page
             {
                 ClientScript.RegisterClientScriptBlock(this.GetType(), "clientScript", script, true);
             }
+        }
+        finally
+        {
+            File.Delete(filePath);
         }
     }
 

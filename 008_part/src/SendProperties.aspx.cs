@@ -217,9 +217,7 @@ public class Campaign_Relay_SendProperties : System.Web.UI.Page
             this.CampaignDescLabel.Text = dr["c_name_desc"] as string;
             // Format "B" wraps the Guid in braces before it is upper-cased.
             this.CampaignIDLabel.Text = ((Guid)dr["c_id"]).ToString("B").ToUpper();
-            // The value is formatted as a string, so the "F" pattern has no effect and the text
-            // comes out as the value's default ToString.
-            this.CreateTimeLabel.Text = string.Format("{0:F}", dr["c_createtime"].ToString());
+            this.CreateTimeLabel.Text = string.Format("{0:F}", dr["c_createtime"]);
 
             int cno = (int)dr["c_no"];
             this.CampaignNoLabel.Text = cno.ToString();
