@@ -17,7 +17,7 @@ build() {
 
 display() {
     export DISPLAY=${DISPLAY:-:99}
-    xdpyinfo >/dev/null 2>&1 || { Xvfb "$DISPLAY" -screen 0 1024x768x24 >/dev/null 2>&1 & sleep 2; }
+    xdpyinfo >/dev/null 2>&1 || { Xvfb "$DISPLAY" -screen 0 1024x768x24 -noreset >/dev/null 2>&1 & sleep 2; }
 }
 
 # PostgreSQL (port 55432) and the SQL Server stand-in (instance TabsMailer4 on 127.0.0.1:14330)
