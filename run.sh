@@ -12,7 +12,7 @@ install() {
 }
 
 build() {
-    for p in stubs/SqlServer stubs/MailerService 010_Initializer4 Web tests; do dotnet build "$p" -nologo -v q; done
+    for p in stubs/SqlServer stubs/MailerService Initializer4 Web tests; do dotnet build "$p" -nologo -v q; done
 }
 
 display() {
@@ -45,7 +45,7 @@ start() {
 # database brought up to date and the mail-service stand-in
 web() {
     database
-    (cd 010_Initializer4/bin && mono Initializer4.exe) || echo "the Initializer ended with $?"
+    (cd Initializer4/bin && mono Initializer4.exe) || echo "the Initializer ended with $?"
     start 14331 /tmp/tabsmailer-mailer.log dotnet stubs/MailerService/bin/MailerService.dll
     mkdir -p Web/Media/Image Web/Temp
     start 9000 /tmp/tabsmailer-fastcgi.log fastcgi-mono-server4 /applications=/:$PWD/Web/ /socket=tcp:127.0.0.1:9000
@@ -80,7 +80,7 @@ web)
     ;;
 initializer)
     install; build; display; database
-    cd 010_Initializer4/bin && mono Initializer4.exe
+    cd Initializer4/bin && mono Initializer4.exe
     ;;
 *)
     echo "usage: bash run.sh test | initializer | web"; exit 2

@@ -20,7 +20,7 @@ public class InitializerTests
         }
     }
 
-    public static readonly string BinDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../010_Initializer4/bin"));
+    public static readonly string BinDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../Initializer4/bin"));
 
     /// <summary>Starts the Initializer as its users do and returns what install.log holds afterwards.</summary>
     public static string RunInitializer(string dir = null)
