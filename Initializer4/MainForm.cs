@@ -58,23 +58,23 @@ namespace Initializer4
         private void Start()
         {
             // 1. 객체 생성 및 설정
-            DatabaseCreator creater = new DatabaseCreator(ConnStrInfo.Server, ConnStrInfo.Database, ConnStrInfo.UserId, ConnStrInfo.Password);
-            creater.Schema = _sqlBase;
-            creater.StoredProcedure = _sqlSp;
-            creater.Initialize = _sqlInit;
+            DatabaseCreator creator = new DatabaseCreator(ConnStrInfo.Server, ConnStrInfo.Database, ConnStrInfo.UserId, ConnStrInfo.Password);
+            creator.Schema = _sqlBase;
+            creator.StoredProcedure = _sqlSp;
+            creator.Initialize = _sqlInit;
             // The trailing -1 only ends the loop and is never added. Keys must be unique or
             // Dictionary.Add throws. For example, 460 maps to Schema\Update460.sql.
             int[] updateKeys = { 401, 450, 451, 452, 460, 461, 463, -1 };
             for (int i = 0; updateKeys[i] != -1;i++ )
             {
-                creater.Update.Add(updateKeys[i], string.Format(@"{1}\Schema\Update{0}.sql", updateKeys[i], _appPath));
+                creator.Update.Add(updateKeys[i], string.Format(@"{1}\Schema\Update{0}.sql", updateKeys[i], _appPath));
             }
-            creater.AppPath = _appPath;
-            creater.Encoding = Encoding.UTF8;
-            creater.Displayer = StatusLabel;
+            creator.AppPath = _appPath;
+            creator.Encoding = Encoding.UTF8;
+            creator.Displayer = StatusLabel;
 
             // 2. 데이터베이스 생성 시작
-            creater.Start();
+            creator.Start();
 
             // This keeps the final status text on screen for five seconds before
             // RunWorkerCompleted closes the form.

@@ -1,2 +1,2 @@
 <%@ Control Language="C#" Inherits="Control_HelpLinkButtonControl" %>
-<asp:PlaceHolder ID="HekpLinkButton" runat="server"><a class="help" href="<%= helpUrl %>" target="_blank">도움말</a></asp:PlaceHolder>
+<asp:PlaceHolder ID="HelpLinkButton" runat="server"><a class="help" href="<%= helpUrl %>" target="_blank">도움말</a></asp:PlaceHolder>

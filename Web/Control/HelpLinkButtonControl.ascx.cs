@@ -19,7 +19,7 @@ public partial class Control_HelpLinkButtonControl : System.Web.UI.UserControl
     {
         set
         {
-            this.HekpLinkButton.Visible = value;
+            this.HelpLinkButton.Visible = value;
         }
     }
 

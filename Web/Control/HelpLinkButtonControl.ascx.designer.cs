@@ -1,4 +1,4 @@
 public partial class Control_HelpLinkButtonControl
 {
-    protected global::System.Web.UI.WebControls.PlaceHolder HekpLinkButton;
+    protected global::System.Web.UI.WebControls.PlaceHolder HelpLinkButton;
 }

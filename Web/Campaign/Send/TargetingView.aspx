@@ -14,7 +14,7 @@
         <tr><th>쿼리</th><td><asp:Label ID="QueryLabel" runat="server" /></td></tr>
         <tr><th>보내는 사람</th><td><asp:Label ID="MailFromLabel" runat="server" /></td></tr>
         <tr><th>제목</th><td><asp:Label ID="SubjectLabel" runat="server" /></td></tr>
-        <tr><th>본문</th><td><asp:Label ID="HtmlBodyLable" runat="server" /></td></tr>
+        <tr><th>본문</th><td><asp:Label ID="HtmlBodyLabel" runat="server" /></td></tr>
         <tr><th>첨부 파일</th><td><asp:Label ID="AttachLabel" runat="server" /></td></tr>
         <tr><th>추적</th><td><asp:Label ID="UseTraceLabel" runat="server" /></td></tr>
         <tr><th>추적 URL</th><td><asp:Label ID="TraceURLLabel" runat="server" /></td></tr>

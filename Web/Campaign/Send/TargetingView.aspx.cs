@@ -22,7 +22,7 @@ public class Campaign_Send_TargetingView : System.Web.UI.Page, System.Web.Sessio
     protected Label QueryLabel;
     protected Label MailFromLabel;
     protected Label SubjectLabel;
-    protected Label HtmlBodyLable;
+    protected Label HtmlBodyLabel;
     protected Label AttachLabel;
     protected Label UseTraceLabel;
     protected Label TraceURLLabel;
@@ -61,7 +61,7 @@ public class Campaign_Send_TargetingView : System.Web.UI.Page, System.Web.Sessio
                 string filteredHtml = (targetRow["ct_htmlbody"] as string).Replace("\r\n", "");
                 filteredHtml = filteredHtml.Replace("\r", "");
                 filteredHtml = filteredHtml.Replace("\n", "");
-                HtmlBodyLable.Text = ReplaceWords(filteredHtml, RE_LINK, ReplaceLinkTarget);
+                HtmlBodyLabel.Text = ReplaceWords(filteredHtml, RE_LINK, ReplaceLinkTarget);
 
                 UseTraceLabel.Text = (int)targetRow["ct_trace"] == 1 ? "사용함" : "사용 안함";
                 TraceURLLabel.Text = (targetRow["ct_trace_url"] as string) != "" ? HttpUtility.HtmlEncode(targetRow["ct_trace_url"] as string) : "&nbsp;";
