@@ -179,13 +179,13 @@ public partial class Campaign_Default: System.Web.UI.Page
         // Values outside the three known types return an empty label.
         switch (typ)
         { 
-            case Tmsp.EventLogType.Info:
+            case Tmsp.EventLogType.Information:
                 evtLogType = "정보";
                 break;
             case Tmsp.EventLogType.Warning:
                 evtLogType = "경고";
                 break;
-            case Tmsp.EventLogType.Fail:
+            case Tmsp.EventLogType.Error:
                 evtLogType = "오류";
                 break;
         }

@@ -13,14 +13,14 @@ namespace TABS.Mailer.StgBase
     /// </summary>
     public class Tmsp
     {
-        public enum CampaignType { Send = 1, Relay = 2, SecureMail = 3, SecurityEmail = 3 }
-        public enum SendSvcStatus { Waiting = 1, Wait = 1, Sending = 2, Start = 2, Stop = 4, Complete = 8 }
-        public enum SendOptionStatus { WatingSend = 1 }
-        public enum RelaySvcStatus { Running = 2, START = 2, Stopped = 4, STOP = 4 }
+        public enum CampaignType { Send = 1, Relay = 2, SecureMail = 3 }
+        public enum SendSvcStatus { Waiting = 1, Sending = 2, Stop = 4, Complete = 8 }
+        public enum SendOptionStatus { WaitingSend = 1 }
+        public enum RelaySvcStatus { Running = 2, Stopped = 4 }
         [Flags]
         public enum SendOptionFlag { Schedule = 1, Relay = 2, DomainConn = 4, DomainTimeout = 8, SaveSendLog = 16, UseMultiSend = 32 }
-        public enum EventLogType { Information = 1, Info = 1, Warning = 2, Error = 3, Fail = 3 }
-        public enum SmtpsErrType { None = 0, Dns = 1, DNS = 1, Tcp = 2, TCP = 2, Smtp = 3, SMTP = 3, System = 4, SYSTEM = 4 }
+        public enum EventLogType { Information = 1, Warning = 2, Error = 3 }
+        public enum SmtpsErrType { None = 0, Dns = 1, Tcp = 2, Smtp = 3, System = 4 }
 
         #region 공통
 

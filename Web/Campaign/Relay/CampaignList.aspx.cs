@@ -54,14 +54,14 @@ public class Campaign_Relay_CampaignList : System.Web.UI.Page, System.Web.Sessio
 
         switch (svcStatus)
         {
-            case Tmsp.RelaySvcStatus.STOP:
+            case Tmsp.RelaySvcStatus.Stopped:
                 return "중지";
 
-            case Tmsp.RelaySvcStatus.START:
+            case Tmsp.RelaySvcStatus.Running:
                 return "시작";
 
             default:
-                // Any status other than STOP or START shows the error text.
+                // Any status other than Stopped or Running shows the error text.
                 return "오류";
         }
     }

@@ -125,13 +125,13 @@ public partial class Campaign_Report_ErrorEmail : System.Web.UI.Page
     {
         switch ((Tmsp.SmtpsErrType)errType)
         {
-            case Tmsp.SmtpsErrType.DNS: 
+            case Tmsp.SmtpsErrType.Dns: 
                 return "DNS";
-            case Tmsp.SmtpsErrType.TCP: 
+            case Tmsp.SmtpsErrType.Tcp: 
                 return "TCP";
-            case Tmsp.SmtpsErrType.SMTP:
+            case Tmsp.SmtpsErrType.Smtp:
                 return "SMTP";
-            case Tmsp.SmtpsErrType.SYSTEM:
+            case Tmsp.SmtpsErrType.System:
                 return "SYSTEM";
 
             default:

@@ -96,18 +96,18 @@ public partial class Campaign_Send_CampaignList : System.Web.UI.Page
     }
 
     /// <summary>
-    /// Any value outside Wait, Start, Stop and Complete, including undefined casts, shows as the
+    /// Any value outside Waiting, Sending, Stop and Complete, including undefined casts, shows as the
     /// error label.
     /// </summary>
     protected string GetCampaignStatus(int status)
     {        
         Tmsp.SendSvcStatus sendSvrStatus = (Tmsp.SendSvcStatus)status;
 
-        if (sendSvrStatus == Tmsp.SendSvcStatus.Wait)
+        if (sendSvrStatus == Tmsp.SendSvcStatus.Waiting)
         {
             return "대기";
         }
-        else if (sendSvrStatus == Tmsp.SendSvcStatus.Start)
+        else if (sendSvrStatus == Tmsp.SendSvcStatus.Sending)
         {
             return "시작";
         }

@@ -201,7 +201,7 @@ public partial class Campaign_Send_CampaignSend : System.Web.UI.Page
             SaveSendOption(conn, tran);
 
             // Set Send Option to WaitingSend
-            Tmsp.SendOptionUpdateStatus(conn, tran, _campaign, (Int32)Tmsp.SendOptionStatus.WatingSend);
+            Tmsp.SendOptionUpdateStatus(conn, tran, _campaign, (Int32)Tmsp.SendOptionStatus.WaitingSend);
 
             tran.Commit();
         }

@@ -177,7 +177,7 @@ public partial class Campaign_Send_SendProperties : System.Web.UI.Page
             /*
              * 일부 페이지내용에 다른 Help 연결
              */
-            if( type == Tmsp.CampaignType.SecurityEmail ) {
+            if( type == Tmsp.CampaignType.SecureMail ) {
                 HelpLinkButtonControl1.HelpIndex = "server/cp_secure_summary";
             }
         }
