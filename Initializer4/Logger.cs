@@ -12,7 +12,7 @@ namespace Initializer4
     class Logger
     {
         private DirectoryInfo _directory;
-        private string _path = string.Format(@"{0}", Application.StartupPath);
+        private string _path = Application.StartupPath;
 
         /// <summary>
         /// 생성자
@@ -38,8 +38,6 @@ namespace Initializer4
         /// <param name="msg"></param>
         public void Write(string msg)
         {
-            string dt = DateTime.Now.ToShortDateString();
-            dt = dt.Replace(@"-", "");
             // The file is reopened for every message and closed again, so no handle stays open
             // between writes.
             FileInfo info = new FileInfo(string.Format(@"{0}\install.log", _directory.FullName));

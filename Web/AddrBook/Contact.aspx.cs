@@ -107,8 +107,6 @@ public class AddrBook_Contact : System.Web.UI.Page, IRequiresSessionState
     
     protected string GetContactEdit(int contact)
     {
-        string s = "";
-        s += String.Format("<a href=\"javascript:EditContact('{0}');\" alt=\"수정\"><img src=\"../Images/AddrBook/modify_16.gif\" alt=\"수정\" style=\"border: 0\" /></a>", contact.ToString());
-        return s;
+        return String.Format("<a href=\"javascript:EditContact('{0}');\" alt=\"수정\"><img src=\"../Images/AddrBook/modify_16.gif\" alt=\"수정\" style=\"border: 0\" /></a>", contact);
     }
 }

@@ -142,7 +142,7 @@ public partial class AddrBook_ImportContacts : System.Web.UI.Page
                             }
 
                             progress.SecondaryValue = line.ToString();
-                            double percent = Math.Round((double)line / (double)secondaryTotal, 2) * 100;
+                            double percent = Math.Round((double)line / secondaryTotal, 2) * 100;
                             progress.SecondaryPercent = percent.ToString();
                             progress.CurrentOperationText = line.ToString();
 

@@ -31,7 +31,7 @@ public partial class Campaign_Send_CampaignSend : System.Web.UI.Page
                 DataSet ds = Tmsp.CampaignTargetSelectById(conn, _campaign);
                 DataRow row = ds.Tables[0].Rows[0];
                 // use url trace
-                UseTraceCheckBox.Checked = ((((Int32)row["ct_trace"]) == 0) ? false : true);
+                UseTraceCheckBox.Checked = (Int32)row["ct_trace"] != 0;
                 TraceURLTextBox.Text = (row["ct_trace_url"] as String);
                 TestToAddrTextBox.Text = (row["ct_test_toaddr"] as String);
 
@@ -242,7 +242,7 @@ public partial class Campaign_Send_CampaignSend : System.Web.UI.Page
         {
             Tmsp.SendOptionUpdateSetFlag(conn, tran, _campaign, (Int32)Tmsp.SendOptionFlag.Schedule);
             DateTime? scheduleTime = ScheduleDateTimePicker.SelectedDate;
-            Tmsp.SendOptionUpdateSchedule(conn, tran, _campaign, (scheduleTime == null ? new DateTime(1899, 12, 30) : (DateTime)scheduleTime));
+            Tmsp.SendOptionUpdateSchedule(conn, tran, _campaign, scheduleTime ?? new DateTime(1899, 12, 30));
         }
     }
 

@@ -83,7 +83,7 @@ public class Media_ImageManager_Default : System.Web.UI.Page
     
     private void LoadFolderTree(string path)
     {       
-        RadTreeNode node = new RadTreeNode("이미지", string.Format("\\Image"));
+        RadTreeNode node = new RadTreeNode("이미지", "\\Image");
         node.Category = "Media";
         node.ImageUrl = "~/Images/Media/image_16.gif";
         node.Expanded = true;

@@ -26,9 +26,7 @@ public partial class Media_ImageManager_MoveOrCopyResource : System.Web.UI.Page
         rootNode.ImageUrl = "~/Images/Media/image_16.gif";
         rootNode.Expanded = true;
         DirectoryInfo directory = new DirectoryInfo(path);
-        DirectoryInfo[] _directories = directory.GetDirectories();
-
-        foreach (DirectoryInfo dir in _directories)
+        foreach (DirectoryInfo dir in directory.GetDirectories())
         {
             // Only top-level folders named exactly "CVS" are skipped; the comparison is
             // case-sensitive, and GetDirectories below adds every nested folder, including any
