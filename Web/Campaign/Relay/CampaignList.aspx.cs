@@ -84,18 +84,14 @@ public class Campaign_Relay_CampaignList : System.Web.UI.Page, System.Web.Sessio
     {
         DataSet ds = Tmsp.SpaceUsed(conn, cno);
         // Expects three result tables, each with at least one row; fewer throw.
-        DataRow rcv = ds.Tables[0].Rows[0];
-        DataRow poll = ds.Tables[1].Rows[0];
-        DataRow html = ds.Tables[2].Rows[0];
-
-        long rcv_ = ConvertSpaceUsed(rcv["reserved"] as string);
-        long poll_ = ConvertSpaceUsed(poll["reserved"] as string);
-        long html_ = ConvertSpaceUsed(html["reserved"] as string);
+        DataRow sendQueueRow = ds.Tables[0].Rows[0];
+        DataRow sendLogRow = ds.Tables[1].Rows[0];
+        DataRow msgQueueRow = ds.Tables[2].Rows[0];
 
         // Adds the kilobyte amounts of the three tables, for example 100 + 20 + 4 = 124, before
         // formatting for display.
-        long val = rcv_ + poll_ + html_;
-        return WebUtils.GetFormattedSize(val);
+        return WebUtils.GetFormattedSize(ConvertSpaceUsed(sendQueueRow["reserved"] as string) +
+            ConvertSpaceUsed(sendLogRow["reserved"] as string) + ConvertSpaceUsed(msgQueueRow["reserved"] as string));
     }
 
     private long ConvertSpaceUsed(string used)

@@ -129,13 +129,13 @@ public partial class Campaign_Send_CampaignList : System.Web.UI.Page
     {
         DataSet ds = Tmsp.SpaceUsed(conn, cno);
         // Expects three result sets, each with at least one row; fewer throws.
-        DataRow retRow = ds.Tables[0].Rows[0];
-        DataRow redRow = ds.Tables[1].Rows[0];
-        DataRow rmaRow = ds.Tables[2].Rows[0];
+        DataRow sendQueueRow = ds.Tables[0].Rows[0];
+        DataRow sendLogRow = ds.Tables[1].Rows[0];
+        DataRow msgQueueRow = ds.Tables[2].Rows[0];
         // Sums three "reserved" values, e.g. "1024 KB" + "512 KB" + "0 KB" gives 1536.
-        long totalUsed = ConvertSpaceUsed(retRow["reserved"] as string) + 
-                            ConvertSpaceUsed(redRow["reserved"] as string) + 
-                                ConvertSpaceUsed(rmaRow["reserved"] as string);
+        long totalUsed = ConvertSpaceUsed(sendQueueRow["reserved"] as string) + 
+                            ConvertSpaceUsed(sendLogRow["reserved"] as string) + 
+                                ConvertSpaceUsed(msgQueueRow["reserved"] as string);
 
         return WebUtils.GetFormattedSize(totalUsed);
     }

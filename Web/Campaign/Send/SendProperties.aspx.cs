@@ -185,24 +185,24 @@ public partial class Campaign_Send_SendProperties : System.Web.UI.Page
 
     void SetSpaceUsed(SqlConnection conn, int cno, out long database, out long log, out long msgQueue)
     {
-        // Tables 0, 1 and 2 must each hold at least one row, read as campaign, log and message
-        // queue in that order.
+        // Tables 0, 1 and 2 must each hold at least one row, read as send queue, send log and
+        // message queue in that order.
         DataSet data = Tmsp.SpaceUsed(conn, cno);
 
-        DataRow campRow = data.Tables[0].Rows[0];
-        DataRow logRow = data.Tables[1].Rows[0];
-        DataRow mqRow = data.Tables[2].Rows[0];
+        DataRow sendQueueRow = data.Tables[0].Rows[0];
+        DataRow sendLogRow = data.Tables[1].Rows[0];
+        DataRow msgQueueRow = data.Tables[2].Rows[0];
 
-        // The database total is the sum of the campaign, log and message-queue reservations, so it
-        // always includes the log and send-queue figures shown beside it.
-        database = ConvertSpaceUsed(campRow["reserved"] as string) +
-            ConvertSpaceUsed(logRow["reserved"] as string) +
-            ConvertSpaceUsed(mqRow["reserved"] as string);
+        // The database total is the sum of the send-queue, send-log and message-queue reservations,
+        // so it always includes the log and send-queue figures shown beside it.
+        database = ConvertSpaceUsed(sendQueueRow["reserved"] as string) +
+            ConvertSpaceUsed(sendLogRow["reserved"] as string) +
+            ConvertSpaceUsed(msgQueueRow["reserved"] as string);
 
-        // The log figure counts the campaign table's reservation as well as the log table's.
-        log = ConvertSpaceUsed(campRow["reserved"] as string) + ConvertSpaceUsed(logRow["reserved"] as string);
+        // The log figure counts the send-queue table's reservation as well as the send log's.
+        log = ConvertSpaceUsed(sendQueueRow["reserved"] as string) + ConvertSpaceUsed(sendLogRow["reserved"] as string);
 
-        msgQueue = ConvertSpaceUsed(mqRow["reserved"] as string);
+        msgQueue = ConvertSpaceUsed(msgQueueRow["reserved"] as string);
     }
 
     /// <summary>
