@@ -212,9 +212,9 @@ public partial class Campaign_Report_ErrorEmail : System.Web.UI.Page
                 // The target connection string is read as semicolon-separated key=value pairs, and
                 // only an exact "Initial Catalog" key is checked.
                 string[] connParams = tgtConnStr.Split(';');
-                foreach (string callParam in connParams)
+                foreach (string connParam in connParams)
                 {
-                    string[] kv = callParam.Split('=');
+                    string[] kv = connParam.Split('=');
                     string key = kv[0];
                     string val = kv[1];
                     if( key == "Initial Catalog" )

@@ -69,13 +69,13 @@ public class Media_ImageManager_Default : System.Web.UI.Page
         string text = e.Text;
         string oldPath = string.Format("{0}{1}", GlobalConfig.MediaFolder, e.Node.Value);
         string newPath = string.Format("{0}\\{1}", Directory.GetParent(oldPath), text);
-        string subFolders = GetSubFolders(newPath);
+        string relativePath = GetRelativePath(newPath);
         
         if (!Directory.Exists(newPath) && ValidationCheck(text)) //미디어폴더/미디어유형/텍스트 폴더가 없으면
         {
             Directory.Move(oldPath, newPath); //폴더명 수정
             e.Node.Text = text;
-            e.Node.Value = subFolders;
+            e.Node.Value = relativePath;
             e.Node.Nodes.Clear(); //하위 폴더도 새 경로로 다시 읽는다
             GetDirectories(e.Node, new DirectoryInfo(newPath));
         }
@@ -97,7 +97,7 @@ public class Media_ImageManager_Default : System.Web.UI.Page
         {
             if (directory.Name != "CVS") //CVS폴더에 출력 방지
             {
-                RadTreeNode childNode = new RadTreeNode(directory.Name, GetSubFolders(directory.FullName));
+                RadTreeNode childNode = new RadTreeNode(directory.Name, GetRelativePath(directory.FullName));
                 childNode.Category = "Image";
                 childNode.ImageUrl = "~/Images/Media/foldr_16.gif";
                 node.Nodes.Add(childNode);
@@ -114,7 +114,7 @@ public class Media_ImageManager_Default : System.Web.UI.Page
         foreach (DirectoryInfo childDirectory in parentDirectory.GetDirectories())
         {
             if (parent.ParentNode == null && childDirectory.Name == "CVS") continue; //최상위 노드를 다시 읽을 때도 CVS폴더 출력 방지
-            RadTreeNode subNode = new RadTreeNode(childDirectory.Name, GetSubFolders(childDirectory.FullName));
+            RadTreeNode subNode = new RadTreeNode(childDirectory.Name, GetRelativePath(childDirectory.FullName));
             subNode.Category = "Image";
             subNode.ImageUrl = "~/Images/Media/foldr_16.gif";
             parent.Nodes.Add(subNode);
@@ -134,7 +134,7 @@ public class Media_ImageManager_Default : System.Web.UI.Page
             {
                 Directory.CreateDirectory(path); //새폴더 생성
 
-                RadTreeNode node = new RadTreeNode("NewFolder", GetSubFolders(path));
+                RadTreeNode node = new RadTreeNode("NewFolder", GetRelativePath(path));
                 node.Category = "Image";
                 node.ImageUrl = "~/Images/Media/foldr_16.gif";
                 node.Selected = true;
@@ -195,24 +195,24 @@ public class Media_ImageManager_Default : System.Web.UI.Page
     {
         bool okay = true;
 
-        char[] fileNames = name.ToCharArray();
+        char[] nameChars = name.ToCharArray();
 
         try
         {
-            foreach (char fileName in fileNames)
+            foreach (char nameChar in nameChars)
             {
                 // Check for invalid path chars.
                 char[] pathChars = Path.GetInvalidPathChars();
                 foreach (char pathChar in pathChars)
                 {
-                    if (fileName == pathChar)
+                    if (nameChar == pathChar)
                     {
                         okay = false;
                         throw new Exception("폴더명은 영문 혹은 영문 + 숫자 조합만 가능합니다.");
                     }
                 }
 
-                UnicodeCategory category = Char.GetUnicodeCategory(fileName);
+                UnicodeCategory category = Char.GetUnicodeCategory(nameChar);
 
                 //Check Korean Code
                 if (category == UnicodeCategory.OtherLetter)
@@ -238,7 +238,7 @@ public class Media_ImageManager_Default : System.Web.UI.Page
         return okay;
     }
 
-    private string GetSubFolders(string fullName)
+    private string GetRelativePath(string fullName)
     {
         string root = GlobalConfig.MediaFolder;
         return fullName.Replace(root, "");
